@@ -265,8 +265,8 @@ namespace PiPaPo.ViewModels {
         #endregion
         
         /// <summary>
-        /// Handles a drag of a card onto a pile. Only playing piles can be targets, and nothing
-        /// happens while the computer players are moving.
+        /// Handles a drag of a card onto a pile. Only playing piles and, for a hand card, the own
+        /// discard piles can be targets, and nothing happens while the computer players are moving.
         /// </summary>
         public void Drop(ICardCollectionViewModel source, ICardCollectionViewModel destination) {
             if (!Player1.IsPlaying) return;
@@ -279,10 +279,10 @@ namespace PiPaPo.ViewModels {
                 game.Move(sourceVM.CardStack, destVM.CardStack);
             } else if (source is HandViewModel) {
                 var sourceVM = source as HandViewModel;
-                game.MoveHand(game.Players[0], sourceVM.HandIndex, destVM.CardStack);
+                bool moved = game.MoveHand(game.Players[0], sourceVM.HandIndex, destVM.CardStack);
                 // Putting a hand card on an own discard pile ends the human turn; computer turns
                 // then run on a background thread so the UI stays responsive.
-                if (destVM.CardStack.StackType == CardStackType.OwnDiscard) {
+                if (moved && destVM.CardStack.StackType == CardStackType.DiscardPile) {
                     Thread t = new Thread(ComputerPlay) { IsBackground = true };
                     t.Start();
                 }

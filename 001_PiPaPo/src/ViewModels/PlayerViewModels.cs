@@ -1,7 +1,6 @@
 using System.Collections.Specialized;
 using System.Windows;
 using System.Windows.Media;
-using System.Windows.Media.Animation;
 using PiPaPo.GameLogic;
 
 
