@@ -2,6 +2,7 @@
 // hands it the taps, drags and buttons of one command a line on standard input:
 // tap NAME, select NAME INDEX, drag FROM TO, back, deactivate, activate, wait SECONDS, show.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -9,7 +10,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Xml.Linq;
 using Microsoft.Phone.Controls;
@@ -34,7 +34,7 @@ namespace PhoneHost {
             get { return App.RootFrame.Content as PhoneApplicationPage; }
         }
 
-        public FrameworkElement Find(string name) {
+        private FrameworkElement Find(string name) {
             return Page.FindName(name) as FrameworkElement ?? throw new ArgumentException("No element " + name + " on " + Page.GetType().Name);
         }
 
@@ -95,9 +95,10 @@ namespace PhoneHost {
         /// A drag of FROM released over the centre of TO, as the phone reports it to FROM.
         /// </summary>
         private void Drag(FrameworkElement from, FrameworkElement to) {
-            Point start = from.TransformToVisual(null).Transform(new Point(from.Width / 2, from.Height / 2));
+            var origin = new Point(from.Width / 2, from.Height / 2);
+            Point start = from.TransformToVisual(null).Transform(origin);
             Point end = to.TransformToVisual(null).Transform(new Point(to.Width / 2, to.Height / 2));
-            from.OnManipulationCompleted(new ManipulationCompletedEventArgs(from, new Point(from.Width / 2, from.Height / 2), new Point(end.X - start.X, end.Y - start.Y)));
+            from.OnManipulationCompleted(new ManipulationCompletedEventArgs(from, origin, new Point(end.X - start.X, end.Y - start.Y)));
         }
 
         /// <summary>
@@ -111,30 +112,28 @@ namespace PhoneHost {
             return screen;
         }
 
-        private static System.Collections.Generic.IEnumerable<FrameworkElement> Visible(UIElement element) {
+        private static IEnumerable<FrameworkElement> Visible(UIElement element) {
             if (element.Visibility != Visibility.Visible) {
                 return Enumerable.Empty<FrameworkElement>();
             }
             return new[] { element as FrameworkElement }.Concat(element.LogicalChildren.SelectMany(Visible));
         }
 
-        private static string Describe(FrameworkElement element) {
-            if (element is TextBlock) {
-                return (element as TextBlock).Text;
-            } else if (element is CheckBox) {
-                return (element as CheckBox).Content + ((element as CheckBox).IsChecked == true ? " [x]" : " [ ]");
-            } else if (element is ListBox) {
-                var list = element as ListBox;
-                return string.Join(" ", list.Items.Select(Describe)) + " / selected: " + Describe(list.SelectedItem);
-            } else if (element is Image) {
-                var image = (element as Image).Source as BitmapImage;
-                return image == null ? "" : image.UriSource.OriginalString.Split('\\', '/').Last();
-            }
-            return Describe(element is ContentControl ? (element as ContentControl).Content : "");
-        }
-
         private static string Describe(object item) {
-            return item is ContentControl ? Describe((item as ContentControl).Content) : Convert.ToString(item);
+            if (item is TextBlock) {
+                return (item as TextBlock).Text;
+            } else if (item is CheckBox) {
+                return (item as CheckBox).Content + ((item as CheckBox).IsChecked == true ? " [x]" : " [ ]");
+            } else if (item is ListBox) {
+                var list = item as ListBox;
+                return string.Join(" ", list.Items.Select(Describe)) + " / selected: " + Describe(list.SelectedItem);
+            } else if (item is Image) {
+                var image = (item as Image).Source as BitmapImage;
+                return image == null ? "" : image.UriSource.OriginalString.Split('\\', '/').Last();
+            } else if (item is ContentControl) {
+                return Describe((item as ContentControl).Content);
+            }
+            return Convert.ToString(item);
         }
     }
 }

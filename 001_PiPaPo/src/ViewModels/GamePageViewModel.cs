@@ -265,8 +265,8 @@ namespace PiPaPo.ViewModels {
         #endregion
         
         /// <summary>
-        /// Handles a drag of a card onto a pile. Only playing piles and, for a hand card, the own
-        /// discard piles can be targets, and nothing happens while the computer players are moving.
+        /// Handles a drag of a card onto a pile. Only playing piles can be targets, and nothing
+        /// happens while the computer players are moving.
         /// </summary>
         public void Drop(ICardCollectionViewModel source, ICardCollectionViewModel destination) {
             if (!Player1.IsPlaying) return;
