@@ -33,12 +33,12 @@ namespace Microsoft.Phone.Controls {
             if (Content != null) {
                 backStack.Push(Content as PhoneApplicationPage);
             }
-            Show(page, new NavigationEventArgs(source, NavigationMode.New));
+            Show(page, new NavigationEventArgs(NavigationMode.New));
             return true;
         }
 
         public void GoBack() {
-            Show(backStack.Pop(), new NavigationEventArgs(null, NavigationMode.Back));
+            Show(backStack.Pop(), new NavigationEventArgs(NavigationMode.Back));
         }
 
         public void RemoveBackEntry() {
@@ -93,12 +93,10 @@ namespace System.Windows.Navigation {
     public enum NavigationMode { New, Back }
 
     public class NavigationEventArgs : EventArgs {
-        internal NavigationEventArgs(Uri uri, NavigationMode navigationMode) {
-            Uri = uri;
+        internal NavigationEventArgs(NavigationMode navigationMode) {
             NavigationMode = navigationMode;
         }
 
-        public Uri Uri { get; private set; }
         public NavigationMode NavigationMode { get; private set; }
     }
 
