@@ -59,13 +59,12 @@ namespace PiPaPo.GameLogic
         }
         
         /// <summary>
-        /// Throws InvalidOperationException on an empty stack, and so does Peek. The change event
-        /// raised here uses the Add action, not Remove.
+        /// Throws InvalidOperationException on an empty stack, and so does Peek.
         /// </summary>
         public virtual Card Pop()
         {
             var c =  m_internalStack.Pop();
-            var e = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, c, -1);
+            var e = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, c, -1);
             OnCollectionChanged(e);
             return c;
         }

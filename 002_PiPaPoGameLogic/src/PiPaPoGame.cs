@@ -166,17 +166,16 @@ namespace PiPaPo.GameLogic
         }
 
         /// <summary>
-        /// Performs 100 to 129 random pair swaps, not a full permutation, and creates a new Random
-        /// on every call.
+        /// Swaps each card, from the last down, with a random one at or below it, and creates a
+        /// new Random on every call.
         /// </summary>
         protected void Shuffle(List<Card> list)
         {
             Random random = new Random();
-            int count = random.Next(100, 130);
-            for (int i = 0; i < count; i++)
+            for (int i = list.Count - 1; i > 0; i--)
             {
-                int index1 = random.Next(0, list.Count);
-                int index2 = random.Next(0, list.Count);
+                int index1 = i;
+                int index2 = random.Next(0, i + 1);
                 Card card = list[index1];
                 list[index1] = list[index2];
                 list[index2] = card;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Specialized;
 using System.Linq;
 using PiPaPo.GameLogic;
 using Xunit;
@@ -89,8 +90,11 @@ namespace PiPaPo.Tests {
 
             SetPile(pile, toEleven);
             player.GoalPile.Push(Red(12));
+            NotifyCollectionChangedEventArgs goalChange = null;
+            player.GoalPile.CollectionChanged += (sender, e) => goalChange = e;
             Assert.True(game.Move(player.GoalPile, pile));
             Assert.Equal(0, pile.Count);
+            Assert.Equal(NotifyCollectionChangedAction.Remove, goalChange.Action);
 
             SetPile(pile, toEleven);
             SetPile(player.Discard[2], Card.CreateJoker());

@@ -283,6 +283,7 @@ namespace PiPaPo.ViewModels {
                 // Putting a hand card on an own discard pile ends the human turn; computer turns
                 // then run on a background thread so the UI stays responsive.
                 if (moved && destVM.CardStack.StackType == CardStackType.DiscardPile) {
+                    Player1.IsPlaying = false;
                     Thread t = new Thread(ComputerPlay) { IsBackground = true };
                     t.Start();
                 }
@@ -325,7 +326,6 @@ namespace PiPaPo.ViewModels {
         /// human is refilled and gets the turn back only if no one has won.
         /// </summary>
         void ComputerPlay() {
-            Player1.IsPlaying = false;
             for (int i = 1; i < game.Players.Count; ++i) {
                 playerViewModels[i].IsPlaying = true;
                 // Every player except index 0 is expected to be a ComputerPlayer.
