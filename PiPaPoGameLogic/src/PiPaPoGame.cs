@@ -55,7 +55,7 @@ namespace PiPaPo.GameLogic
         {
             NumPlayers = 4;
             GoalPileSize = 30;
-            playingPiles = new CardStack[4];
+            playingPiles = new CardStack[PLAYING_PILE_COUNT];
             for (int i = 0; i < playingPiles.Length; i++)
             {
                 playingPiles[i] = new CardStack(null, CardStackType.PlayingPile);
@@ -174,11 +174,10 @@ namespace PiPaPo.GameLogic
             Random random = new Random();
             for (int i = list.Count - 1; i > 0; i--)
             {
-                int index1 = i;
-                int index2 = random.Next(0, i + 1);
-                Card card = list[index1];
-                list[index1] = list[index2];
-                list[index2] = card;
+                int index = random.Next(0, i + 1);
+                Card card = list[i];
+                list[i] = list[index];
+                list[index] = card;
             }
         }
 

@@ -137,9 +137,9 @@ namespace PiPaPo.GameLogic
             GoalPile.WriteXml(writer);
             writer.WriteEndElement();
             writer.WriteStartElement("DiscardPiles");
-            foreach (CardStack card in Discard)
+            foreach (CardStack stack in Discard)
             {
-                card.WriteXml(writer);
+                stack.WriteXml(writer);
             }
             writer.WriteEndElement();
             writer.WriteStartElement("Hand");
