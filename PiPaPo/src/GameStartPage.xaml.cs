@@ -26,7 +26,7 @@ namespace PiPaPo {
             // Adverts are shown only in the trial version; the control goes into row 2 of
             // LayoutRoot at the top of that row.
             if ((Application.Current as App).IsTrial) {
-                var adControl = new AdControl("YOUR_AD_APPLICATION_ID", "YOUR_AD_UNIT_ID", true) {
+                var adControl = new AdControl(App.AD_APPLICATION_ID, App.AD_UNIT_ID, true) {
                     HorizontalAlignment = System.Windows.HorizontalAlignment.Center,
                     VerticalAlignment = System.Windows.VerticalAlignment.Top,
                     Height = 80,

@@ -15,8 +15,8 @@ using Xunit;
 
 namespace PiPaPo.Tests {
     /// <summary>
-    /// The app's jobs through App, its frame, pages and view models as the phone host joins them.
-    /// Every test starts from its own save, or from none.
+    /// The app as its player uses it, through App, its frame, pages and view models as the phone
+    /// host joins them. Every test starts from its own save, or from none.
     /// </summary>
     public class PhoneTests : IDisposable {
         private const string SaveFile = "GameState.xml";

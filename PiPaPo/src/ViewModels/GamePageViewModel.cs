@@ -67,16 +67,13 @@ namespace PiPaPo.ViewModels {
             if (images.Count == 0) {
                 string[] suits = new[] { "Red", "Green" };
                 foreach (string suit in suits) {
-                    for (int num = 1; num <= 12; ++num) {
-                        BitmapImage img = new BitmapImage(new Uri(@"\Images\" + suit + num + ".png", UriKind.Relative));
-                        images[suit + num] = img;
+                    for (int num = 1; num <= PiPaPoGame.MAX_VALUE; ++num) {
+                        images[suit + num] = new BitmapImage(new Uri(@"\Images\" + suit + num + ".png", UriKind.Relative));
                     }
                 }
-                BitmapImage imgJoker = new BitmapImage(new Uri(@"\Images\Joker.png", UriKind.Relative));
-                images["Joker"] = imgJoker;
-                for (int j = 0; j < 12; ++j) {
-                    var jim = new BitmapImage(new Uri(@"\Images\Joker" + j + ".png", UriKind.Relative));
-                    images["Joker" + j] = jim;
+                images["Joker"] = new BitmapImage(new Uri(@"\Images\Joker.png", UriKind.Relative));
+                for (int j = 0; j < PiPaPoGame.MAX_VALUE; ++j) {
+                    images["Joker" + j] = new BitmapImage(new Uri(@"\Images\Joker" + j + ".png", UriKind.Relative));
                 }
             }
         }
